@@ -1,8 +1,6 @@
 using System.IO;
 using MediaPlaylistCreator.Helpers;
-using MediaPlaylistCreator.Models;
 using MediaPlaylistCreator.Services;
-using MediaPlaylistCreator.Services.Playlist;
 using MediaPlaylistCreator.View;
 using MediaPlaylistCreator.ViewModel;
 using Xamarin.Essentials;

@@ -1,6 +1,6 @@
 using System; using System.Collections.Generic; using System.ComponentModel; using Newtonsoft.Json; 
 using System.Runtime.CompilerServices; using System.IO; using System.Xml; using System.Threading.Tasks;
-using Newtonsoft.Json; using LorraLin; using System.Linq;
+using Newtonsoft.Json; using System.Linq;
 using Xamarin.Essentials; using System.Collections.Generic; using System.Text; using System.ComponentModel;
 namespace MediaPlaylistCreator 
 {

@@ -1,4 +1,3 @@
-using MediaPlaylistCreator.Model;
 using MediaPlaylistCreator.Services;
 using MediaPlaylistCreator.ViewModel;
 using Newtonsoft.Json;
