@@ -94,16 +94,25 @@ namespace Xamarin.Forms
             }), null, interval, Timeout.InfiniteTimeSpan);
         }
 
+        /// <summary>Points of the macOS system font, 13 by default.</summary>
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro or NamedSize.Caption => 9,
+            NamedSize.Small => 11,
+            NamedSize.Large or NamedSize.Title => 20,
+            NamedSize.Header or NamedSize.Subtitle => 16,
+            _ => 13,
+        };
+
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
 
-        public string GetHash(string input) => throw new NotSupportedException();
-        public string GetMD5Hash(string input) => throw new NotSupportedException();
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => throw new NotSupportedException();
-        public Color GetNamedColor(string name) => throw new NotSupportedException();
-        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-        public void OpenUriAction(Uri uri) => throw new NotSupportedException();
-        public void QuitApplication() => throw new NotSupportedException();
+        public string GetHash(string input) => throw new NotSupportedException("GetHash");
+        public string GetMD5Hash(string input) => throw new NotSupportedException("GetMD5Hash");
+        public Color GetNamedColor(string name) => throw new NotSupportedException("GetNamedColor");
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException("GetStreamAsync");
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("GetUserStoreForApplication");
+        public void OpenUriAction(Uri uri) => throw new NotSupportedException("OpenUriAction");
+        public void QuitApplication() => throw new NotSupportedException("QuitApplication");
     }
 }
 
