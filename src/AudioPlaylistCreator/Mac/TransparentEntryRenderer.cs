@@ -3,6 +3,8 @@ using AppKit;
 using Xamarin.Forms;
 using AudioPlaylistCreator.Mac;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(TransparentEntryRenderer))]
+
 namespace AudioPlaylistCreator.Mac
 {
     public class TransparentEntryRenderer : EntryRenderer
