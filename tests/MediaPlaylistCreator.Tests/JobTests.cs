@@ -167,6 +167,7 @@ namespace MediaPlaylistCreator.Tests
             Answer(Path.Combine(Temp, "book"), "OK");
             await Click(ButtonOf("Save as.."));
             await Until(() => Output.Contains("File saved correctly"));
+            await Task.Delay(500); // past the press animation, after which a second run would ask again
             Assert.Equal(2, Regex.Matches(Output, "Save ZMP File").Count);
             Assert.Equal(new[] { "AudioPayload/audio/kept.mp3", "AudioPayload/data.json", "AudioPayload/images/cover.png" },
                 EntriesOf(book).Where(entry => !entry.EndsWith("/")).OrderBy(entry => entry));
