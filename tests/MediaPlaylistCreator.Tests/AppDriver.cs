@@ -52,7 +52,8 @@ namespace MediaPlaylistCreator.Tests
         /// <summary>The lines that the next dialogs read, one each; after them each reads end of input.</summary>
         protected static void Answer(params string[] lines) => Console.SetIn(new StringReader(string.Join("\n", lines)));
 
-        protected static Task Do(Action action) => Device.InvokeOnMainThreadAsync(action);
+        /// <summary>Runs on the main loop; fails when the loop does not take it within 5 s.</summary>
+        protected static Task Do(Action action) => Device.InvokeOnMainThreadAsync(action).WaitAsync(TimeSpan.FromSeconds(5));
 
         protected static Task Click(Button button) => Do(() => ((IButtonController)button).SendClicked());
 
@@ -62,7 +63,7 @@ namespace MediaPlaylistCreator.Tests
 
         protected static async Task Until(Func<bool> condition)
         {
-            for (var waited = 0; !await Device.InvokeOnMainThreadAsync(condition); waited += 20)
+            for (var waited = 0; !await Device.InvokeOnMainThreadAsync(condition).WaitAsync(TimeSpan.FromSeconds(5)); waited += 20)
             {
                 Assert.True(waited < 5000, "timed out");
                 await Task.Delay(20);
