@@ -3,6 +3,7 @@
 // buttons on standard output, the answer as one line of standard input (the accept label for yes).
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -32,7 +33,7 @@ namespace Xamarin.Forms
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             MessagingCenter.Subscribe<Page, AlertArguments>(alertSubscriber, Page.AlertSignalName, (page, alert) =>
             {
-                Console.WriteLine($"[{alert.Title}] {alert.Message} ({alert.Accept} / {alert.Cancel}):");
+                Console.WriteLine($"[{alert.Title}] {alert.Message} ({string.Join(" / ", new[] { alert.Accept, alert.Cancel }.Where(button => button != null))}):");
                 var answer = Console.In.ReadLine();
                 alert.SetResult(answer != null && answer == alert.Accept);
             });
