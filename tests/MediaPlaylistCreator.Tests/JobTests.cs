@@ -136,6 +136,11 @@ namespace MediaPlaylistCreator.Tests
             Assert.Equal("front.png", ViewOf<InfoAudiobookVIew>().FindByName<Entry>("Cover").Text);
             Assert.True(File.Exists(Path.Combine(Payload, "images", "front.png")));
 
+            Answer(MakeFile("other/front.png"));
+            await Click(ButtonOf("Select Cover"));
+            await Until(() => File.ReadAllText(Path.Combine(Payload, "images", "front.png")) == "other/front.png");
+            Assert.DoesNotContain("Error opening png", Output);
+
             Answer(MakeFile("my folder/back.png"), "OK");
             await Click(ButtonOf("Select Cover"));
             await Until(() => Output.Contains("The png filename cannot contain a space"));

@@ -70,9 +70,8 @@ namespace MediaPlaylistCreator.View
 
                 if (File.Exists(sourcePath))
                 {
-                    // File.Copy without overwrite throws when that name already exists in the
-                    // images folder.
-                    File.Copy(sourcePath, Path.Combine(targetPath, fileData.FileName));
+                    // A cover already stored under that name is replaced by the chosen one.
+                    File.Copy(sourcePath, Path.Combine(targetPath, fileData.FileName), true);
                 }
             }
         }
