@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -194,6 +195,17 @@ namespace MediaPlaylistCreator.Tests
             await Click(ButtonOf("OPEN..."));
             await Until(() => Output.Contains("Error opening document"));
             Assert.IsType<StartPage>(CurrentPage);
+
+            // A damaged archive leaves its files in the editor's folder, a broken open its extraction.
+            var damaged = MakeArchive("damaged.zmp", "Damaged");
+            using (var zip = ZipFile.Open(damaged, ZipArchiveMode.Update))
+            {
+                zip.GetEntry("AudioPayload/data.json").Delete();
+            }
+            Answer(damaged, "OK");
+            await Click(ButtonOf("OPEN..."));
+            await Until(() => Regex.Matches(Output, "Error opening document").Count == 2);
+            ZipFile.ExtractToDirectory(MakeArchive("stale.zmp", "Stale"), Path.Combine(App.GetAppDataDirectory(), "UnzipAudioPayload"));
 
             await Open(archive);
             Assert.Equal("Opened", ViewOf<InfoAudiobookVIew>().FindByName<Entry>("Title").Text);

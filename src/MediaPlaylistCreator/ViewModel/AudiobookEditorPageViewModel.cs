@@ -413,7 +413,7 @@ namespace MediaPlaylistCreator.ViewModel
         {
             CheckDirectory();
             
-            if(!File.Exists(subpathForUnZipping))
+            if(!Directory.Exists(subpathForUnZipping))
             {         
                 Directory.CreateDirectory(subpathForUnZipping);
                 ZipFile.ExtractToDirectory(filePath, subpathForUnZipping);
@@ -422,7 +422,7 @@ namespace MediaPlaylistCreator.ViewModel
             {
                 try
                 {
-                    ZipFile.ExtractToDirectory(filePath, subpathForUnZipping);
+                    ZipFile.ExtractToDirectory(filePath, subpathForUnZipping, true);
                 }
                 catch (Exception e)
                 {
@@ -435,13 +435,13 @@ namespace MediaPlaylistCreator.ViewModel
 
         /// <summary>
         /// File.Move does not create folders, so every target subfolder must already exist.
-        /// CheckDirectory creates only audio and images.
+        /// CheckDirectory creates only audio and images. A file left there is replaced.
         /// </summary>
         private void Move(string sourceDir, string targetDir)
         {
             foreach (string files in Directory.GetFiles(sourceDir))
             {
-                File.Move(files, Path.Combine(targetDir, Path.GetFileName(files)));
+                File.Move(files, Path.Combine(targetDir, Path.GetFileName(files)), true);
             }
 
             foreach (string dirs in Directory.GetDirectories(sourceDir))
