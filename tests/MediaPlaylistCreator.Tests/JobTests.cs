@@ -237,6 +237,11 @@ namespace MediaPlaylistCreator.Tests
             await Click(ButtonOf("Save"));
             await Until(() => (string)DataOf(copy)["Localizations"]["en"]["Title"] == "Later");
             Assert.Equal("Saved", (string)DataOf(archive)["Localizations"]["en"]["Title"]);
+
+            Directory.Delete(Temp, true);
+            Answer("OK");
+            await Click(ButtonOf("Save"));
+            await Until(() => Output.Contains("Error saving document"));
         }
 
         [Fact]

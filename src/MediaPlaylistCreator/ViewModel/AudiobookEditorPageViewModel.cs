@@ -382,16 +382,25 @@ namespace MediaPlaylistCreator.ViewModel
         /// <summary>
         /// CreateFromDirectory fails if the destination exists, hence the delete first. Zipping
         /// pathForZipping puts every entry under AudioPayload/, which matches the layout UnZipper
-        /// expects on reopen.
+        /// expects on reopen. Callers do not await this task, so a failure is shown here.
         /// </summary>
         public async Task SaveAsArchiveAsync(string destFilePath)
         {           
-            if (File.Exists(destFilePath))
+            try
             {
-                File.Delete(destFilePath);
-            }
+                if (File.Exists(destFilePath))
+                {
+                    File.Delete(destFilePath);
+                }
 
-            ZipFile.CreateFromDirectory(pathForZipping, destFilePath);
+                ZipFile.CreateFromDirectory(pathForZipping, destFilePath);
+            }
+            catch (Exception)
+            {
+                IsSaveAs = false;
+                await Application.Current.MainPage.DisplayAlert("ERROR", "Error saving document", "OK");
+                return;
+            }
 
             if (IsSaveAs)
             {
