@@ -284,6 +284,7 @@ namespace MediaPlaylistCreator.ViewModel
                 destFilePath1 = await MediaPlaylistCreator.Services.FileService.GetSaveAsPath();
                 if (string.IsNullOrEmpty(destFilePath1))
                 {
+                    IsSaveAs = false;
                     ActivityIndicatorIsBusy = false;
                     return;
                 }
