@@ -1,7 +1,8 @@
-using System; using System.Collections.Generic; using System.ComponentModel; using Newtonsoft.Json; 
-using System.Runtime.CompilerServices; using System.IO; using System.Xml; using System.Threading.Tasks;
-using Newtonsoft.Json; using System.Linq;
-using Xamarin.Essentials; using System.Collections.Generic; using System.Text; using System.ComponentModel;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+
 namespace MediaPlaylistCreator 
 {
  /// <summary>
@@ -71,7 +72,7 @@ namespace MediaPlaylistCreator
  /// <summary>
  /// CurrentPlaylist, DocumentFilePath and DocumentName are not written to JSON.
  /// </summary>
- [Newtonsoft.Json.JsonIgnoreAttribute]
+ [JsonIgnore]
  public MediaPlaylist CurrentPlaylist
  {
  get
@@ -88,7 +89,7 @@ namespace MediaPlaylistCreator
  OnPropertyChanged();
  }
  }
- [Newtonsoft.Json.JsonIgnoreAttribute]
+ [JsonIgnore]
  public string DocumentFilePath 
  {
  get
@@ -105,7 +106,7 @@ namespace MediaPlaylistCreator
  OnPropertyChanged();
  }
  }
- [Newtonsoft.Json.JsonIgnoreAttribute]
+ [JsonIgnore]
  public string DocumentName 
  {
  get

@@ -1,7 +1,9 @@
-using System; using System.Collections.Generic; using System.ComponentModel; using Newtonsoft.Json; 
-using System.Runtime.CompilerServices; using System.IO; using System.Xml; using System.Threading.Tasks;
-using Newtonsoft.Json; using System.Linq;
-using Xamarin.Essentials; using System.Collections.Generic; using System.Text; using System.ComponentModel;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+
 namespace MediaPlaylistCreator
 {
  public class MediaPlaylist : INotifyPropertyChanged
@@ -65,7 +67,7 @@ namespace MediaPlaylistCreator
  /// <summary>
  /// Stored in JSON under the key "Playlist".
  /// </summary>
- [Newtonsoft.Json.JsonPropertyAttribute("Playlist")]
+ [JsonProperty("Playlist")]
  public List<MediaPlaylistItem> Items
  {
  get
@@ -82,7 +84,7 @@ namespace MediaPlaylistCreator
  OnPropertyChanged();
  }
  }
- [Newtonsoft.Json.JsonIgnoreAttribute]
+ [JsonIgnore]
  public string CoverFilePath
  {
  get
@@ -91,7 +93,7 @@ namespace MediaPlaylistCreator
  if (string.IsNullOrEmpty(Cover)) return null;
  // For example, Cover "front.jpg" gives "<app data>/AudioPayloads/AudioPayload/images/front.jpg".
  // A rooted Cover replaces the whole path.
- return System.IO.Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/images/", Cover);
+ return Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/images/", Cover);
  }
  }
  /// <summary>

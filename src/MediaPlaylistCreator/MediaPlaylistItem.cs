@@ -1,7 +1,8 @@
-using System; using System.Collections.Generic; using System.ComponentModel; using Newtonsoft.Json; 
-using System.Runtime.CompilerServices; using System.IO; using System.Xml; using System.Threading.Tasks;
-using Newtonsoft.Json; using System.Linq;
-using Xamarin.Essentials; using System.Collections.Generic; using System.Text; using System.ComponentModel;
+using System.ComponentModel;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+
 namespace MediaPlaylistCreator
 {
  public class MediaPlaylistItem : INotifyPropertyChanged
@@ -16,7 +17,7 @@ namespace MediaPlaylistCreator
  /// <summary>
  /// Not saved, so an item read from JSON has ItemID 0.
  /// </summary>
- [Newtonsoft.Json.JsonIgnoreAttribute]
+ [JsonIgnore]
  public int ItemID
  {
  get
@@ -52,7 +53,7 @@ namespace MediaPlaylistCreator
  /// <summary>
  /// Stored in JSON under the key "Title".
  /// </summary>
- [Newtonsoft.Json.JsonPropertyAttribute("Title")]
+ [JsonProperty("Title")]
  public string Title2
  {
  get
@@ -105,7 +106,7 @@ namespace MediaPlaylistCreator
  
  }
  }
- [Newtonsoft.Json.JsonIgnoreAttribute]
+ [JsonIgnore]
  public string AudioFilePath 
  {
  get
@@ -113,7 +114,7 @@ namespace MediaPlaylistCreator
  // A null or empty Audio gives null rather than the bare audio folder.
  if (string.IsNullOrEmpty(Audio)) return null;
  // For example, Audio "ch1.mp3" gives "<app data>/AudioPayloads/AudioPayload/audio/ch1.mp3".
- return System.IO.Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/audio/", Audio);
+ return Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/audio/", Audio);
  }
  }
 
