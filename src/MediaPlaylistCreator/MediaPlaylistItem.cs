@@ -9,7 +9,7 @@ namespace MediaPlaylistCreator
     {
         int _itemID;
         string _chapter;
-        string _title2;
+        string _title;
         string _reference;
         string _audio;
         public event PropertyChangedEventHandler PropertyChanged;
@@ -54,19 +54,19 @@ namespace MediaPlaylistCreator
         /// Stored in JSON under the key "Title".
         /// </summary>
         [JsonProperty("Title")]
-        public string Title2
+        public string Title
         {
             get
             {
-                return _title2;
+                return _title;
             }
             set
             {
-                if (string.Equals(_title2, value))
+                if (string.Equals(_title, value))
                 {
                     return;
                 }
-                _title2 = value;
+                _title = value;
                 OnPropertyChanged();
             }
         }
@@ -118,11 +118,11 @@ namespace MediaPlaylistCreator
             }
         }
 
-        public MediaPlaylistItem(int itemID, string chapter, string title2, string reference, string audio)
+        public MediaPlaylistItem(int itemID, string chapter, string title, string reference, string audio)
         {
             ItemID = itemID;
             Chapter = chapter;
-            Title2 = title2;
+            Title = title;
             Ref = reference;
             Audio = audio;
         }

@@ -97,7 +97,7 @@ namespace MediaPlaylistCreator.Tests
                 chapterView.FindByName<Entry>("Title").Text = "Opening";
                 chapterView.FindByName<Entry>("Ref").Text = "p. 1";
             });
-            Assert.Equal(("Intro", "Opening", "p. 1"), (third.Chapter, third.Title2, third.Ref));
+            Assert.Equal(("Intro", "Opening", "p. 1"), (third.Chapter, third.Title, third.Ref));
 
             await Click(ButtonOf("Delete Chapter"));
             Assert.DoesNotContain(third, Editor.Items);
@@ -209,7 +209,7 @@ namespace MediaPlaylistCreator.Tests
 
             await Open(archive);
             Assert.Equal("Opened", ViewOf<InfoAudiobookVIew>().FindByName<Entry>("Title").Text);
-            Assert.Equal(("One", "T1", "R1", "one.mp3"), Editor.Items.Select(item => (item.Chapter, item.Title2, item.Ref, item.Audio)).Single());
+            Assert.Equal(("One", "T1", "R1", "one.mp3"), Editor.Items.Select(item => (item.Chapter, item.Title, item.Ref, item.Audio)).Single());
             Assert.Equal("c.png", ViewOf<InfoAudiobookVIew>().FindByName<Entry>("Cover").Text);
             Assert.True(File.Exists(Path.Combine(Payload, "audio", "one.mp3")));
             Assert.True(ButtonOf("Save").IsEnabled);

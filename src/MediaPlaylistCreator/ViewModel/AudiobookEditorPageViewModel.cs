@@ -349,7 +349,7 @@ namespace MediaPlaylistCreator.ViewModel
             Items.Add(new MediaPlaylistItem { 
                 ItemID = newID, 
                 Chapter = $"Untitled {newID}", 
-                Title2 = $"Title {newID}",
+                Title = $"Title {newID}",
                 Ref = "" 
             });
             var serializedItems = JsonConvert.SerializeObject(Items);
