@@ -25,28 +25,28 @@ namespace MediaPlaylistCreator.ViewModel
 
             bool IsSaveAs;
 
-            Command somewhatSimpleCommand;
+            Command simpleCommand;
             public Command SimpleCommand
             {
-                get { return somewhatSimpleCommand; }
+                get { return simpleCommand; }
                 set
                 {
-                    if (Equals(somewhatSimpleCommand, value))
+                    if (Equals(simpleCommand, value))
                         return;
-                    somewhatSimpleCommand = value;
+                    simpleCommand = value;
                     OnPropertyChanged();
                 }
             }
 
-            Command addMediaPlaylistItemCommand;
+            Command addNewMediaPlaylistItemCommand;
             public Command AddNewMediaPlaylistItemCommand
             {
-                get { return addMediaPlaylistItemCommand; }
+                get { return addNewMediaPlaylistItemCommand; }
                 set
                 {
-                    if (Equals(addMediaPlaylistItemCommand, value))
+                    if (Equals(addNewMediaPlaylistItemCommand, value))
                         return;
-                    addMediaPlaylistItemCommand = value;
+                    addNewMediaPlaylistItemCommand = value;
                     OnPropertyChanged();
                 }
             }
@@ -263,7 +263,7 @@ namespace MediaPlaylistCreator.ViewModel
             public async void SaveCurrentDocument()
         {
             string destFilePath = "";
-            string destFilePath1 = "";
+            string saveAsFilePath = "";
 
             ActivityIndicatorIsBusy = true;
 
@@ -281,8 +281,8 @@ namespace MediaPlaylistCreator.ViewModel
 
             if (Document.DocumentFilePath != null && IsSaveAs)
             {
-                destFilePath1 = await MediaPlaylistCreator.Services.FileService.GetSaveAsPath();
-                if (string.IsNullOrEmpty(destFilePath1))
+                saveAsFilePath = await MediaPlaylistCreator.Services.FileService.GetSaveAsPath();
+                if (string.IsNullOrEmpty(saveAsFilePath))
                 {
                     IsSaveAs = false;
                     ActivityIndicatorIsBusy = false;
@@ -304,10 +304,9 @@ namespace MediaPlaylistCreator.ViewModel
                  // When the document already had a path, destFilePath is still empty here, so this
                  // branch writes back to the opened archive only on a plain save; save-as is
                  // handled below.
-                 if (destFilePath != "" || destFilePath1 == "")
+                 if (destFilePath != "" || saveAsFilePath == "")
                 {
-                    var destinationFilePath = Document.DocumentFilePath;
-                    SaveAsArchiveAsync(destinationFilePath);
+                    SaveAsArchiveAsync(Document.DocumentFilePath);
                 }
             }
             else
@@ -328,10 +327,10 @@ namespace MediaPlaylistCreator.ViewModel
 
             // On save-as the document is repointed to the new file, so later saves write there and
             // the previously opened archive is not touched.
-            if (destFilePath1 != "")
+            if (saveAsFilePath != "")
             {
-                Document.DocumentFilePath = destFilePath1;
-                SaveAsArchiveAsync(destFilePath1);
+                Document.DocumentFilePath = saveAsFilePath;
+                SaveAsArchiveAsync(saveAsFilePath);
                 HasDocumentFilePath = true;
             }
 
@@ -352,7 +351,6 @@ namespace MediaPlaylistCreator.ViewModel
                 Title = $"Title {newID}",
                 Ref = "" 
             });
-            var serializedItems = JsonConvert.SerializeObject(Items);
         }
 
         public void RemoveMediaPlaylistItem()
@@ -449,14 +447,14 @@ namespace MediaPlaylistCreator.ViewModel
         /// </summary>
         private void Move(string sourceDir, string targetDir)
         {
-            foreach (string files in Directory.GetFiles(sourceDir))
+            foreach (string file in Directory.GetFiles(sourceDir))
             {
-                File.Move(files, Path.Combine(targetDir, Path.GetFileName(files)), true);
+                File.Move(file, Path.Combine(targetDir, Path.GetFileName(file)), true);
             }
 
-            foreach (string dirs in Directory.GetDirectories(sourceDir))
+            foreach (string dir in Directory.GetDirectories(sourceDir))
             {
-                Move(dirs, Path.Combine(targetDir, Path.GetFileName(dirs)));
+                Move(dir, Path.Combine(targetDir, Path.GetFileName(dir)));
             }
         }
 
@@ -467,13 +465,12 @@ namespace MediaPlaylistCreator.ViewModel
         /// </summary>
         public void CheckDirectory()
         {
-            var fileName = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload");
-            if (!Directory.Exists(fileName))
+            var path = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload");
+            if (!Directory.Exists(path))
             {
-                var filePath = fileName;
-                Directory.CreateDirectory(filePath);
-                Directory.CreateDirectory(filePath + "/audio");
-                Directory.CreateDirectory(filePath + "/images");
+                Directory.CreateDirectory(path);
+                Directory.CreateDirectory(path + "/audio");
+                Directory.CreateDirectory(path + "/images");
             }
             else
                 Console.WriteLine("this folders already exist");
@@ -495,9 +492,9 @@ namespace MediaPlaylistCreator.ViewModel
                 {
                     string fileToCheck = filePaths[i];
                     var isPlaylistAudio = Items.Any(item => fileToCheck.Equals(item.AudioFilePath));
-                    var localizationResourceName = fileToCheck.Equals(Document.CurrentPlaylist.CoverFilePath); 
+                    var isPlaylistCover = fileToCheck.Equals(Document.CurrentPlaylist.CoverFilePath); 
 
-                    if (!isPlaylistAudio && !localizationResourceName)
+                    if (!isPlaylistAudio && !isPlaylistCover)
                     {
                         File.Delete(fileToCheck);                      
                     }
