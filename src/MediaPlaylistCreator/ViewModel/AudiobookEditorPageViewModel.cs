@@ -14,214 +14,214 @@ using System.Threading.Tasks;
 
 namespace MediaPlaylistCreator.ViewModel
 {
-        public class AudiobookEditorPageViewModel : INotifyPropertyChanged
+    public class AudiobookEditorPageViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
-            {
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            }
-
-            bool IsSaveAs;
-
-            Command simpleCommand;
-            public Command SimpleCommand
-            {
-                get { return simpleCommand; }
-                set
-                {
-                    if (Equals(simpleCommand, value))
-                        return;
-                    simpleCommand = value;
-                    OnPropertyChanged();
-                }
-            }
-
-            Command addNewMediaPlaylistItemCommand;
-            public Command AddNewMediaPlaylistItemCommand
-            {
-                get { return addNewMediaPlaylistItemCommand; }
-                set
-                {
-                    if (Equals(addNewMediaPlaylistItemCommand, value))
-                        return;
-                    addNewMediaPlaylistItemCommand = value;
-                    OnPropertyChanged();
-                }
-            }
-
-            Command removeMediaPlaylistItemCommand;
-            public Command RemoveMediaPlaylistItemCommand
-            {
-                get { return removeMediaPlaylistItemCommand; }
-                set
-                {
-                    if (Equals(removeMediaPlaylistItemCommand, value))
-                        return;
-                    removeMediaPlaylistItemCommand = value;
-                    OnPropertyChanged();
-                }
-            }
-
-            Command saveMediaPlaylistCommand;
-            public Command SaveMediaPlaylistCommand
-            {
-                get { return saveMediaPlaylistCommand; }
-                set
-                {
-                    if (Equals(saveMediaPlaylistCommand, value))
-                        return;
-                    saveMediaPlaylistCommand = value;
-                    OnPropertyChanged();
-                }
-            }
-
-            Command exportMediaPlaylistCommand;
-            public Command ExportMediaPlaylistCommand
-            {
-                get { return exportMediaPlaylistCommand; }
-                set
-                {
-                    if (Equals(exportMediaPlaylistCommand, value))
-                        return;
-                    exportMediaPlaylistCommand = value;
-                    OnPropertyChanged();
-                }
-            }
-
-            Command exportMediaPlaylistAsCommand;
-            public Command ExportMediaPlaylistAsCommand
-            {
-                get { return exportMediaPlaylistAsCommand; }
-                set
-                {
-                    if (Equals(exportMediaPlaylistAsCommand, value))
-                        return;
-                    exportMediaPlaylistAsCommand = value;
-                    OnPropertyChanged();
-                }
-            }
-
-            /// <summary>
-            /// Zero when Items is null or empty. For IDs 2 and 5 this gives 5, so the next new item
-            /// gets 6.
-            /// </summary>
-            private int MaxUsedItemId => (Items?.Count > 0) ? Items.Max(item => item.ItemID) : 0;
-            MediaPlaylistItem selectedItem; 
-
-            public MediaPlaylistItem SelectedItem
-        {
-        get { return selectedItem; }
-        set
-        {
-            if (Equals(selectedItem, value))
-                return;
-
-            selectedItem = value;
-            // HasSelectedItem is derived from the selection, so bindings to it are notified as
-            // well.
-            OnPropertyChanged(nameof(HasSelectedItem));
-            OnPropertyChanged(nameof(SelectedItem));
-
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
-    }
 
-    public bool HasSelectedItem => SelectedItem != null;
+        bool IsSaveAs;
 
-
-    AudiobookDocument document;
-            public AudiobookDocument Document
+        Command simpleCommand;
+        public Command SimpleCommand
+        {
+            get { return simpleCommand; }
+            set
             {
-                get { return document; }
-                set
-                {
-                    if (Equals(document, value))
-                        return;
-
-                    document = value;
-                    OnPropertyChanged();
-                }
+                if (Equals(simpleCommand, value))
+                    return;
+                simpleCommand = value;
+                OnPropertyChanged();
             }
-            
-            public bool HasDocumentFilePath
+        }
+
+        Command addNewMediaPlaylistItemCommand;
+        public Command AddNewMediaPlaylistItemCommand
+        {
+            get { return addNewMediaPlaylistItemCommand; }
+            set
             {
-                get => _hasDocumentFilePath;
-                set
-                {
-                    if (_hasDocumentFilePath == value)
-                        return;
-
-                    _hasDocumentFilePath = value;
-                    OnPropertyChanged();
-                    OnPropertyChanged(nameof(_hasDocumentFilePath));
-                }
+                if (Equals(addNewMediaPlaylistItemCommand, value))
+                    return;
+                addNewMediaPlaylistItemCommand = value;
+                OnPropertyChanged();
             }
+        }
+
+        Command removeMediaPlaylistItemCommand;
+        public Command RemoveMediaPlaylistItemCommand
+        {
+            get { return removeMediaPlaylistItemCommand; }
+            set
+            {
+                if (Equals(removeMediaPlaylistItemCommand, value))
+                    return;
+                removeMediaPlaylistItemCommand = value;
+                OnPropertyChanged();
+            }
+        }
+
+        Command saveMediaPlaylistCommand;
+        public Command SaveMediaPlaylistCommand
+        {
+            get { return saveMediaPlaylistCommand; }
+            set
+            {
+                if (Equals(saveMediaPlaylistCommand, value))
+                    return;
+                saveMediaPlaylistCommand = value;
+                OnPropertyChanged();
+            }
+        }
+
+        Command exportMediaPlaylistCommand;
+        public Command ExportMediaPlaylistCommand
+        {
+            get { return exportMediaPlaylistCommand; }
+            set
+            {
+                if (Equals(exportMediaPlaylistCommand, value))
+                    return;
+                exportMediaPlaylistCommand = value;
+                OnPropertyChanged();
+            }
+        }
+
+        Command exportMediaPlaylistAsCommand;
+        public Command ExportMediaPlaylistAsCommand
+        {
+            get { return exportMediaPlaylistAsCommand; }
+            set
+            {
+                if (Equals(exportMediaPlaylistAsCommand, value))
+                    return;
+                exportMediaPlaylistAsCommand = value;
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Zero when Items is null or empty. For IDs 2 and 5 this gives 5, so the next new item
+        /// gets 6.
+        /// </summary>
+        private int MaxUsedItemId => (Items?.Count > 0) ? Items.Max(item => item.ItemID) : 0;
+        MediaPlaylistItem selectedItem;
+
+        public MediaPlaylistItem SelectedItem
+        {
+            get { return selectedItem; }
+            set
+            {
+                if (Equals(selectedItem, value))
+                    return;
+
+                selectedItem = value;
+                // HasSelectedItem is derived from the selection, so bindings to it are notified as
+                // well.
+                OnPropertyChanged(nameof(HasSelectedItem));
+                OnPropertyChanged(nameof(SelectedItem));
+
+            }
+        }
+
+        public bool HasSelectedItem => SelectedItem != null;
+
+
+        AudiobookDocument document;
+        public AudiobookDocument Document
+        {
+            get { return document; }
+            set
+            {
+                if (Equals(document, value))
+                    return;
+
+                document = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool HasDocumentFilePath
+        {
+            get => _hasDocumentFilePath;
+            set
+            {
+                if (_hasDocumentFilePath == value)
+                    return;
+
+                _hasDocumentFilePath = value;
+                OnPropertyChanged();
+                OnPropertyChanged(nameof(_hasDocumentFilePath));
+            }
+        }
         bool _hasDocumentFilePath = false;
 
         ObservableCollection<MediaPlaylistItem> itemsCollection;
-            public ObservableCollection<MediaPlaylistItem> Items
+        public ObservableCollection<MediaPlaylistItem> Items
+        {
+            get { return itemsCollection; }
+            set
             {
-                get { return itemsCollection; }
-                set
+                if (Equals(itemsCollection, value))
                 {
-                    if (Equals(itemsCollection, value))
-                    {
-                        return;
-                    }
-
-                    itemsCollection = value;
-                    OnPropertyChanged(nameof(MaxUsedItemId));
-                    OnPropertyChanged();
+                    return;
                 }
-            }
 
-            public bool ActivityIndicatorIsBusy
+                itemsCollection = value;
+                OnPropertyChanged(nameof(MaxUsedItemId));
+                OnPropertyChanged();
+            }
+        }
+
+        public bool ActivityIndicatorIsBusy
+        {
+            get => _isBusy;
+            set
             {
-                get => _isBusy;
-                set
-                {
-                    if (_isBusy == value)
-                       return;
-                       _isBusy = value;
-                       OnPropertyChanged();
-                       OnPropertyChanged("IsBusy");
-                }
+                if (_isBusy == value)
+                    return;
+                _isBusy = value;
+                OnPropertyChanged();
+                OnPropertyChanged("IsBusy");
             }
-                bool _isBusy;
+        }
+        bool _isBusy;
 
-                /// <summary>
-                /// Staging layout: an archive extracts to UnzipAudioPayload/AudioPayload, its
-                /// contents move into AudioPayloads/AudioPayload, and AudioPayloads is what gets
-                /// zipped on save.
-                /// </summary>
-                private string subpathForUnZipping = Path.Combine(App.GetAppDataDirectory(), "UnzipAudioPayload");
-                private string subpathToMoveUnzippedJson = Path.Combine(App.GetAppDataDirectory(), "UnzipAudioPayload/AudioPayload");
-                private string pathForZipping = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads");
-                private string pathToExport = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload");
-                private string jsonPath = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/data.json");
- 
-        
+        /// <summary>
+        /// Staging layout: an archive extracts to UnzipAudioPayload/AudioPayload, its
+        /// contents move into AudioPayloads/AudioPayload, and AudioPayloads is what gets
+        /// zipped on save.
+        /// </summary>
+        private string subpathForUnZipping = Path.Combine(App.GetAppDataDirectory(), "UnzipAudioPayload");
+        private string subpathToMoveUnzippedJson = Path.Combine(App.GetAppDataDirectory(), "UnzipAudioPayload/AudioPayload");
+        private string pathForZipping = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads");
+        private string pathToExport = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload");
+        private string jsonPath = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/data.json");
+
+
         public AudiobookEditorPageViewModel(string filePath = null)
         {
             AudiobookDocument document = null;
             if (string.IsNullOrEmpty(filePath))
             {
-                document = new AudiobookDocument();         
+                document = new AudiobookDocument();
             }
             else
             {
-                document = OpenExistingDocument(filePath);        
+                document = OpenExistingDocument(filePath);
             }
 
             LoadDocument(document);
-            
+
             AddNewMediaPlaylistItemCommand = new Command(AddNewMediaPlaylistItem);
             RemoveMediaPlaylistItemCommand = new Command(RemoveMediaPlaylistItem);
             ExportMediaPlaylistCommand = new Command(SaveCurrentDocument);
             ExportMediaPlaylistAsCommand = new Command(SaveAsCurrentDocument);
         }
-        
+
         /// <summary>
         /// The archive must be extracted and moved before jsonPath is read, because data.json only
         /// reaches the export folder through UnZipper.
@@ -229,7 +229,7 @@ namespace MediaPlaylistCreator.ViewModel
         public AudiobookDocument OpenExistingDocument(string filePath)
         {
             UnZipper(filePath);
-            
+
             HasDocumentFilePath = true;
             var json = File.ReadAllText(jsonPath);
             var documentObj = JsonConvert.DeserializeObject<AudiobookDocument>(json);
@@ -250,17 +250,17 @@ namespace MediaPlaylistCreator.ViewModel
             Document = document;
         }
 
-            /// <summary>
-            /// The flag must be set before saving: it makes the save ask for a new target, and it
-            /// makes the archive step show the confirmation alert.
-            /// </summary>
-            public async void SaveAsCurrentDocument()
-            {
-                IsSaveAs = true;
-                SaveCurrentDocument();
-            }
+        /// <summary>
+        /// The flag must be set before saving: it makes the save ask for a new target, and it
+        /// makes the archive step show the confirmation alert.
+        /// </summary>
+        public async void SaveAsCurrentDocument()
+        {
+            IsSaveAs = true;
+            SaveCurrentDocument();
+        }
 
-            public async void SaveCurrentDocument()
+        public async void SaveCurrentDocument()
         {
             string destFilePath = "";
             string saveAsFilePath = "";
@@ -301,10 +301,10 @@ namespace MediaPlaylistCreator.ViewModel
             File.WriteAllText(Path.Combine(pathToExport, "data.json"), json);
             if (Document.DocumentFilePath != null)
             {
-                 // When the document already had a path, destFilePath is still empty here, so this
-                 // branch writes back to the opened archive only on a plain save; save-as is
-                 // handled below.
-                 if (destFilePath != "" || saveAsFilePath == "")
+                // When the document already had a path, destFilePath is still empty here, so this
+                // branch writes back to the opened archive only on a plain save; save-as is
+                // handled below.
+                if (destFilePath != "" || saveAsFilePath == "")
                 {
                     SaveAsArchiveAsync(Document.DocumentFilePath);
                 }
@@ -345,12 +345,12 @@ namespace MediaPlaylistCreator.ViewModel
             // For existing IDs 1 and 3 the new item gets ID 4 and the chapter "Untitled 4". Gaps
             // left by removals are not reused.
             var newID = MaxUsedItemId + 1;
-            Items.Add(new MediaPlaylistItem { 
-                ItemID = newID, 
-                Chapter = $"Untitled {newID}", 
+            Items.Add(new MediaPlaylistItem {
+                ItemID = newID,
+                Chapter = $"Untitled {newID}",
                 Title = $"Title {newID}",
-                Ref = "" 
-            });
+                Ref = ""
+                });
         }
 
         public void RemoveMediaPlaylistItem()
@@ -384,7 +384,7 @@ namespace MediaPlaylistCreator.ViewModel
         /// expects on reopen. Callers do not await this task, so a failure is shown here.
         /// </summary>
         public async Task SaveAsArchiveAsync(string destFilePath)
-        {           
+        {
             try
             {
                 if (File.Exists(destFilePath))
@@ -420,9 +420,9 @@ namespace MediaPlaylistCreator.ViewModel
         public void UnZipper(string filePath)
         {
             CheckDirectory();
-            
+
             if(!Directory.Exists(subpathForUnZipping))
-            {         
+            {
                 Directory.CreateDirectory(subpathForUnZipping);
                 ZipFile.ExtractToDirectory(filePath, subpathForUnZipping);
             }
@@ -492,14 +492,14 @@ namespace MediaPlaylistCreator.ViewModel
                 {
                     string fileToCheck = filePaths[i];
                     var isPlaylistAudio = Items.Any(item => fileToCheck.Equals(item.AudioFilePath));
-                    var isPlaylistCover = fileToCheck.Equals(Document.CurrentPlaylist.CoverFilePath); 
+                    var isPlaylistCover = fileToCheck.Equals(Document.CurrentPlaylist.CoverFilePath);
 
                     if (!isPlaylistAudio && !isPlaylistCover)
                     {
-                        File.Delete(fileToCheck);                      
+                        File.Delete(fileToCheck);
                     }
                 }
-     
+
             }
             catch (System.Exception)
             {
