@@ -41,8 +41,8 @@ namespace MediaPlaylistCreator.Mac
             // The window is capped at 1100x650 and centred in the visible screen area. On a
             // 1440x875 frame at origin 0,0 this gives origin 170,112.5.
             var visibleParentFrame = NSScreen.MainScreen.VisibleFrame;
-            double width = Math.Min((double)visibleParentFrame.Width, (double)1100f);
-            double height = Math.Min((double)visibleParentFrame.Height, (double)650f);
+            double width = Math.Min((double)visibleParentFrame.Width, 1100);
+            double height = Math.Min((double)visibleParentFrame.Height, 650);
             var centeredFrame = new CoreGraphics.CGRect((visibleParentFrame.Left + visibleParentFrame.Width / 2) - (width / 2), (visibleParentFrame.Top + visibleParentFrame.Height / 2) - (height / 2), width, height);
 
             window = new NSWindow(centeredFrame, style, NSBackingStore.Buffered, false);
@@ -79,8 +79,7 @@ namespace MediaPlaylistCreator.Mac
         /// </summary>
         public override NSApplicationTerminateReply ApplicationShouldTerminate(NSApplication sender)
         {
-            var cancelClose = CanClose();
-            if (!cancelClose)
+            if (!CanClose())
             {
                 return NSApplicationTerminateReply.Cancel;
             }
