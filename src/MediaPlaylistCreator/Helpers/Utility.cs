@@ -12,21 +12,21 @@ namespace MediaPlaylistCreator.Helpers
         /// Empties the folder but keeps the folder itself. A missing folder is a no-op. Deletion
         /// failures propagate.
         /// </summary>
-        public static void ClearAppDataDirectory(string payloadFinal)
+        public static void ClearAppDataDirectory(string directoryPath)
         {
-            if (!Directory.Exists(payloadFinal))
+            if (!Directory.Exists(directoryPath))
             {
                 return;
             }
 
-            DirectoryInfo payload = new DirectoryInfo(payloadFinal);
+            DirectoryInfo directory = new DirectoryInfo(directoryPath);
 
-            foreach (FileInfo file in payload.GetFiles())
+            foreach (FileInfo file in directory.GetFiles())
             {
                 file.Delete();
             }
 
-            foreach (DirectoryInfo subDirectory in payload.GetDirectories())
+            foreach (DirectoryInfo subDirectory in directory.GetDirectories())
             {
                 subDirectory.Delete(true);
             }

@@ -2,7 +2,6 @@ using Foundation;
 using AppKit;
 using MediaPlaylistCreator.Helpers;
 using MediaPlaylistCreator.Mac;
-using ZipFileIO = System.IO.Compression.ZipFile;
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -17,7 +16,7 @@ namespace MediaPlaylistCreator.Services
         /// </summary>
         public static Task<string> GetSaveAsPath()
         {
-            var tsc = new TaskCompletionSource<string>();
+            var tcs = new TaskCompletionSource<string>();
             var dlg = new NSSavePanel();
             dlg.Title = "Save ZMP File";
             dlg.AllowedFileTypes = new string[] { "zmp" };
@@ -27,17 +26,17 @@ namespace MediaPlaylistCreator.Services
                 // Zero is the panel's cancel response.
                 if (result == 0)
                 {
-                    tsc.SetResult(null);
+                    tcs.SetResult(null);
                     return;
                 }
                 var path = StringUtils.DecodeUrlComponents(dlg.Url.ToString().Substring(7));
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(()=>
                 {
-                    tsc.SetResult(path);
+                    tcs.SetResult(path);
                 });
                 
             });
-            return tsc.Task;
+            return tcs.Task;
         }
 
         // Opens the folder that contains the file at an absolute path.
@@ -62,10 +61,9 @@ namespace MediaPlaylistCreator.Services
             string path = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload");
             if (!Directory.Exists(path))
             {
-                string currentdir = path;
-                Directory.CreateDirectory(currentdir);
-                Directory.CreateDirectory(currentdir+"/audio");
-                Directory.CreateDirectory(currentdir + "/images");
+                Directory.CreateDirectory(path);
+                Directory.CreateDirectory(path + "/audio");
+                Directory.CreateDirectory(path + "/images");
             }
         }
         /// <summary>
@@ -74,14 +72,14 @@ namespace MediaPlaylistCreator.Services
         /// </summary>
         public static void Clears()
         {
-            DirectoryInfo payload = new DirectoryInfo(App.GetAppDataDirectory());
+            DirectoryInfo directory = new DirectoryInfo(App.GetAppDataDirectory());
 
-            foreach (FileInfo file in payload.GetFiles())
+            foreach (FileInfo file in directory.GetFiles())
             {
                 file.Delete();
             }
 
-            foreach (DirectoryInfo subDirectory in payload.GetDirectories())
+            foreach (DirectoryInfo subDirectory in directory.GetDirectories())
             {
                 subDirectory.Delete(true);
             }
