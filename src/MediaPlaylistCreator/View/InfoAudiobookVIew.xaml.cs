@@ -14,7 +14,7 @@ namespace MediaPlaylistCreator.View
         public InfoAudiobookVIew()
         {
             InitializeComponent();
-}
+        }
 
         /// <summary>
         /// Click handler for the cover button: plays a short press animation, then opens the
@@ -36,7 +36,7 @@ namespace MediaPlaylistCreator.View
                 }
                 await PickAndShow(fileTypes);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert("ERROR", "Error opening png",
                               "OK");
@@ -49,12 +49,9 @@ namespace MediaPlaylistCreator.View
             if (fileData != null)
             {
                 String path = fileData.FilePath;
-                string whiteSpace = " ";
-
                 // The check covers the whole path, not just the file name, so a space in any
                 // folder name is refused too.
-                Boolean containWhiteSpace = path.Contains(whiteSpace);
-                if (containWhiteSpace == true)
+                if (path.Contains(" "))
                 {
                     await Application.Current.MainPage.DisplayAlert("ERROR", "The png filename cannot contain a space",
                                   "OK");
@@ -65,13 +62,12 @@ namespace MediaPlaylistCreator.View
                 // fails.
                 Cover.Text = fileData.FileName;
 
-                String sourcePath = path;
                 String targetPath = Path.Combine(App.GetAppDataDirectory(), "AudioPayloads/AudioPayload/images/");
 
-                if (File.Exists(sourcePath))
+                if (File.Exists(path))
                 {
                     // A cover already stored under that name is replaced by the chosen one.
-                    File.Copy(sourcePath, Path.Combine(targetPath, fileData.FileName), true);
+                    File.Copy(path, Path.Combine(targetPath, fileData.FileName), true);
                 }
             }
         }

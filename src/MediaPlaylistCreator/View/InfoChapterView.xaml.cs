@@ -31,21 +31,21 @@ namespace MediaPlaylistCreator.View
         {
             var btn = (Button)sender;
             // The press animation finishes before the picker opens.
-            await btn.ScaleTo(0.9, 50, null);
+            await btn.ScaleTo(0.9, 50);
             await Task.Delay(100);
-            await btn.ScaleTo(1f, 100, null);
+            await btn.ScaleTo(1, 100);
 
             // Importing a file to the app and putting it into the payload to create
             try
             {
                 // Only macOS gets a type filter; other platforms pass null.
-                string[] FilesTypes = null;
+                string[] fileTypes = null;
                 
-                if (Device.RuntimePlatform == "macOS")
-                    FilesTypes = new string[] { "public.mp3" };
+                if (Device.RuntimePlatform == Device.macOS)
+                    fileTypes = new string[] { "public.mp3" };
                 
 
-                var result = await PickFile(FilesTypes);
+                var result = await PickFile(fileTypes);
 
                 // Null or empty means nothing was imported, so the chapter keeps its current
                 // audio.

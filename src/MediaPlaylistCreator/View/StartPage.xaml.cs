@@ -60,7 +60,7 @@ namespace MediaPlaylistCreator.View
                 editorView = new MainPage( filePath);
 
             }
-            catch ( Exception ex)
+            catch (Exception)
             {
                 await DisplayAlert("Error opening document", "Sorry, an unexpected error occurred while trying to open document \"" + Path.GetFileName( filePath) + "\"", "OK");
                 return;
@@ -74,11 +74,11 @@ namespace MediaPlaylistCreator.View
         {
             string[] fileTypes = null;
 
-               // Only macOS gets a file type filter; other platforms pass null.
-               if (Device.RuntimePlatform == "macOS") {
-            
+            // Only macOS gets a file type filter; other platforms pass null.
+            if (Device.RuntimePlatform == Device.macOS) {
+
                 fileTypes = new string[] { "zmp", "zip" };
-               
+
             }
 
             var filePicker = CrossFilePicker.Current;
